@@ -3,15 +3,11 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using DocuApp.Managers;
 using System.Net.Http;
-using DocuApp.View.Modals;
 
 using ObdaRo.Models.Lang;
 
 using Microsoft.AppCenter.Analytics;
-using DocuApp.Managers.DispatcherNS;
-using DocuApp.Logic;
 using ObdaRo.Models;
 
 namespace DocuApp.View.InformationView

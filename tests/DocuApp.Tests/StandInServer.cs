@@ -1,0 +1,44 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace DocuApp.Tests
+{
+    /// <summary>
+    /// Starts the download server stand-in from its build output on a free port, serving Root.
+    /// </summary>
+    public sealed class StandInServer : IDisposable
+    {
+        private readonly Process _process;
+
+        public string Root { get; }
+        public string Address { get; }
+
+        public StandInServer(string root = null)
+        {
+            Root = root ?? Directory.CreateTempSubdirectory("docuapp-site").FullName;
+            var config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+            var server = Path.Combine(RepoRoot, "stubs", "Server", "bin", config, "net10.0", "Server.dll");
+            _process = Process.Start(new ProcessStartInfo("dotnet", new[] { server, Root, "0" }) { RedirectStandardOutput = true });
+            var line = _process.StandardOutput.ReadLine() ?? throw new InvalidOperationException("server did not start");
+            Address = line.StartsWith("listening ") ? line.Split(" ")[1] : throw new InvalidOperationException(line);
+        }
+
+        public static string RepoRoot
+        {
+            get
+            {
+                var dir = new DirectoryInfo(AppContext.BaseDirectory);
+                while (!File.Exists(Path.Combine(dir.FullName, "DocuApp.sln")))
+                    dir = dir.Parent;
+                return dir.FullName;
+            }
+        }
+
+        public void Dispose()
+        {
+            _process.Kill(true);
+            _process.Dispose();
+        }
+    }
+}
