@@ -2,6 +2,8 @@ using Android.App;
 using Android.Content;
 using DocuApp.Interfaces;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DocuApp.Droid.AppVersion))]
+
 namespace DocuApp.Droid
 {
     /// <summary>

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Android;
 using Android.App;
 using Android.Content.PM;
-using Android.Media;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
@@ -16,9 +15,10 @@ using ObdaRo.Models.Lang;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using WebView = Android.Webkit.WebView;
 using ZXing.Mobile;
 using Xamarin.Forms.Platform.Android;
+
+[assembly: Xamarin.Forms.Dependency(typeof(DocuApp.Droid.BarcodeScan_Android))]
 
 namespace DocuApp.Droid
 {

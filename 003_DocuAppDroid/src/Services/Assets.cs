@@ -6,6 +6,8 @@ using System;
 using System.IO;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DocuApp.Droid.Services.Assets))]
+
 namespace DocuApp.Droid.Services
 {
     public class Assets : IAssets

@@ -2,6 +2,8 @@ using DocuApp.Interfaces;
 using System.Globalization;
 using System.Threading;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DocuApp.Droid.Services.CultureInfoHelper))]
+
 namespace DocuApp.Droid.Services
 {
     public class CultureInfoHelper : ICultureInfoHelper

@@ -9,6 +9,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(DocuApp.Droid.Services.FileHelper))]
+
 namespace DocuApp.Droid.Services
 {
     public class FileHelper : IFileHelper
@@ -88,7 +90,7 @@ namespace DocuApp.Droid.Services
                     return null;
                 }
                 string[] images = Android.App.Application.Context.Assets.List(path);
-                if (!images.Contains(filename))
+                if (!images.Contains(System.IO.Path.GetFileName(filename)))
                 {
                     return null;
                 }

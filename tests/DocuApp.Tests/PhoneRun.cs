@@ -1,0 +1,36 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace DocuApp.Tests
+{
+    /// <summary>
+    /// Runs the app on the device stand-in as README's start command does, with typed commands,
+    /// and gives back what the device printed.
+    /// </summary>
+    public static class PhoneRun
+    {
+        public static string NewStorage() => Directory.CreateTempSubdirectory("docuapp-device").FullName;
+
+        public static string Start(string storage, params string[] commands)
+        {
+            var config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+            var phone = Path.Combine(StandInServer.RepoRoot, "stubs", "Phone", "bin", config, "net10.0", "Phone.dll");
+            var start = new ProcessStartInfo("dotnet", new[] { phone, "--storage", storage })
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            using var process = Process.Start(start);
+            process.ErrorDataReceived += (s, e) => { };
+            process.BeginErrorReadLine();
+            foreach (var command in commands)
+                process.StandardInput.WriteLine(command);
+            process.StandardInput.Close();
+            var output = process.StandardOutput.ReadToEnd();
+            if (!process.WaitForExit(120_000)) process.Kill(true);
+            return output;
+        }
+    }
+}
