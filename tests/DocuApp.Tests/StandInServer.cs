@@ -29,7 +29,7 @@ namespace DocuApp.Tests
             get
             {
                 var dir = new DirectoryInfo(AppContext.BaseDirectory);
-                while (!File.Exists(Path.Combine(dir.FullName, "DocuApp.sln")))
+                while (!File.Exists(Path.Combine(dir.FullName, "DocuApp.slnx")))
                     dir = dir.Parent;
                 return dir.FullName;
             }
