@@ -29,14 +29,11 @@ namespace DeviceStandIn
         private List<(string Text, object Target)> _targets = new List<(string, object)>();
         private readonly Dictionary<Element, (ListView List, object Item)> _rows = new Dictionary<Element, (ListView, object)>();
         private string _nextScan;
-        private object _shown;
         private string _printed;
 
         private void Drive(TextReader input)
         {
-            new Timer(_ => ShowIfChanged(), null, 200, 200);
-            WaitIdle();
-            ShowIfChanged();
+            new Timer(_ => Show(), null, 250, 250);
             string line;
             while ((line = input.ReadLine()) != null)
             {
@@ -158,21 +155,12 @@ namespace DeviceStandIn
 
         private object ScreenKey() => (object)Scanner ?? (FormsApplication?.MainPage as NavigationPage)?.CurrentPage ?? FormsApplication?.MainPage;
 
-        private void ShowIfChanged()
-        {
-            if (Invoke(ScreenKey) != _shown) Show();
-        }
-
         /// <summary>
         /// Prints the screen when it differs from the one printed last.
         /// </summary>
         private void Show()
         {
-            var screen = Invoke(() =>
-            {
-                _shown = ScreenKey();
-                return Render();
-            });
+            var screen = Invoke(Render);
             lock (_queue)
             {
                 if (screen != _printed) Console.WriteLine(screen);

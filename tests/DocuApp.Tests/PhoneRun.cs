@@ -32,5 +32,17 @@ namespace DocuApp.Tests
             if (!process.WaitForExit(120_000)) process.Kill(true);
             return output;
         }
+
+        /// <summary>
+        /// What the device printed after the command was typed, up to the next command.
+        /// </summary>
+        public static string After(string output, string command)
+        {
+            var start = output.IndexOf("[typed] " + command + "\n", StringComparison.Ordinal);
+            if (start < 0) return "";
+            start += command.Length + 9;
+            var end = output.IndexOf("[typed] ", start, StringComparison.Ordinal);
+            return end < 0 ? output.Substring(start) : output.Substring(start, end - start);
+        }
     }
 }
