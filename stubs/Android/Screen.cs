@@ -231,7 +231,8 @@ namespace DeviceStandIn
                     return text.Split('\n').ToList();
                 case Button button:
                     Target(button.Text, button);
-                    return new List<string> { "[" + button.Text + "]" + (button.IsEnabled ? "" : " (disabled)") };
+                    var color = button.TextColor == Color.Default ? "" : " " + button.TextColor.ToHex().Substring(3);
+                    return new List<string> { "[" + button.Text + "]" + color + (button.IsEnabled ? "" : " (disabled)") };
                 case Entry entry:
                     Target("", entry);
                     return new List<string> { "<" + entry.Text + "_>" };
@@ -244,6 +245,8 @@ namespace DeviceStandIn
                     var name = ImageName(image.Source);
                     Target(name, image);
                     return new List<string> { "{img " + name + (ImageFound(image.Source) ? "" : " MISSING") + "}" };
+                case MediaElement media:
+                    return new List<string> { "{video " + Path.GetFileName(media.Source?.File) + " " + media.CurrentState + "}" };
                 case ProgressBar progress:
                     return new List<string> { "[progress " + (int)Math.Round(progress.Progress * 100) + "%]" };
                 case BoxView box:

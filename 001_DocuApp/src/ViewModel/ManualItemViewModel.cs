@@ -269,7 +269,7 @@ namespace DocuApp.ViewModel
 
 
         decimal downloadProgressImage;
-        public decimal DownloadProgressImage => 0;
+        public decimal DownloadProgressImage => downloadProgressImage;
 
         public Uri ImageUri { get; }
         private bool _wasNotFound = false;
@@ -334,8 +334,6 @@ namespace DocuApp.ViewModel
                             {
                                 try
                                 {
-                                    // Only the backing field changes; DownloadProgressImage always
-                                    // reports 0.
                                     downloadProgressImage = Convert.ToDecimal(p);
                                     Notify(nameof(DownloadProgressImage));
                                 }
@@ -388,7 +386,7 @@ namespace DocuApp.ViewModel
                 // Every display property that reads IsDownloaded is refreshed together so bound
                 // labels stay consistent.
                 Notify(nameof(IsDownloaded),
-                    nameof(IsShowDownload), nameof(IsNotDownloaded), nameof(Text), nameof(TextColor), nameof(DownloadText), nameof(DownloadTextColor));
+                    nameof(IsShowView), nameof(IsShowDownload), nameof(IsNotDownloaded), nameof(Text), nameof(TextColor), nameof(DownloadText), nameof(DownloadTextColor));
             }
         }
         public decimal DownloadProgress { get; private set; }
@@ -456,17 +454,20 @@ namespace DocuApp.ViewModel
                     {
                         IsDownloading = true;
                         IsDownloaded = false;
-                        // The completion callback writes the new version to the database even when
-                        // ok is false.
+                        // The completion callback stores the new version only when the download
+                        // succeeded, so a failed update keeps its new-version mark.
                         fh.DownloadFile(FileUri, downloadsFilePath, (ok, filePath, ex) =>
                         {
                             //Download abgeschlossen
-                            DbFile file = DbFile.FromFile(FileVm.XmlFile);
-                            file.Version = FileVm.XmlFile.Version;
-                            FileVm.DbFile = file;
-                            using (var db = new DBContext())
+                            if (ok)
                             {
-                                db.Files.Update(file);
+                                DbFile file = DbFile.FromFile(FileVm.XmlFile);
+                                file.Version = FileVm.XmlFile.Version;
+                                FileVm.DbFile = file;
+                                using (var db = new DBContext())
+                                {
+                                    db.Files.Update(file);
+                                }
                             }
 
                             IsDownloaded = ok;
