@@ -12,7 +12,21 @@ namespace DocuApp.Tests
     {
         public static string NewStorage() => Directory.CreateTempSubdirectory("docuapp-device").FullName;
 
-        public static string Start(string storage, params string[] commands)
+        /// <summary>
+        /// A storage folder whose download folder holds the manual, as an earlier download leaves it.
+        /// </summary>
+        public static string NewStorage(string manual)
+        {
+            var storage = NewStorage();
+            var downloads = Path.Combine(storage, "home", ".config", "Downloads");
+            Directory.CreateDirectory(downloads);
+            File.WriteAllText(Path.Combine(downloads, "Manual.xml"), manual);
+            return storage;
+        }
+
+        public static string Start(string storage, params string[] commands) => Start(storage, out _, commands);
+
+        public static string Start(string storage, out string log, params string[] commands)
         {
             var config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
             var phone = Path.Combine(StandInServer.RepoRoot, "stubs", "Phone", "bin", config, "net10.0", "Phone.dll");
@@ -23,13 +37,16 @@ namespace DocuApp.Tests
                 RedirectStandardError = true
             };
             using var process = Process.Start(start);
-            process.ErrorDataReceived += (s, e) => { };
+            var errors = new System.Text.StringBuilder();
+            process.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };
             process.BeginErrorReadLine();
             foreach (var command in commands)
                 process.StandardInput.WriteLine(command);
             process.StandardInput.Close();
             var output = process.StandardOutput.ReadToEnd();
             if (!process.WaitForExit(120_000)) process.Kill(true);
+            process.WaitForExit();
+            lock (errors) log = errors.ToString();
             return output;
         }
 
