@@ -219,7 +219,6 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
-        Lollipop = 21,
         M = 23,
         Q = 29
     }

@@ -21,7 +21,6 @@ namespace DeviceStandIn
 {
     public sealed partial class Phone
     {
-        private static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
         private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
         private readonly Thread _mainThread = Thread.CurrentThread;
         private readonly string _grantedFile;
@@ -169,11 +168,17 @@ namespace DeviceStandIn
         private string ContentPath(string uri)
         {
             var parts = uri.Substring("content://".Length).Split('/', 3);
-            var provider = Manifest.Providers.FirstOrDefault(x => x.Authority == parts[0]);
-            if (provider == null || parts.Length < 3) return "";
-            var path = XDocument.Load(Resources.XmlFile(provider.PathsResource)).Root.Elements()
-                .FirstOrDefault(x => (string)x.Attribute("name") == parts[1]);
-            return path == null ? "" : Path.Combine(ExternalStorage, (string)path.Attribute("path") ?? ".", parts[2]);
+            var path = ProviderPaths(parts[0])?.FirstOrDefault(x => (string)x.Attribute("name") == parts[1]);
+            return path == null || parts.Length < 3 ? "" : Path.Combine(ExternalStorage, (string)path.Attribute("path") ?? ".", parts[2]);
+        }
+
+        /// <summary>
+        /// The paths the manifest's provider for this authority exposes; null without one.
+        /// </summary>
+        public IEnumerable<XElement> ProviderPaths(string authority)
+        {
+            var provider = Manifest.Providers.FirstOrDefault(x => x.Authority == authority);
+            return provider == null ? null : XDocument.Load(Resources.XmlFile(provider.PathsResource)).Root.Elements();
         }
 
         public bool IsGranted(string permission) => _granted.Contains(permission);

@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Xml.Linq;
 using DeviceStandIn;
 
 namespace AndroidX.AppCompat.App
@@ -25,9 +24,8 @@ namespace AndroidX.Core.Content
         /// </summary>
         public static Android.Net.Uri GetUriForFile(Android.Content.Context context, string authority, Java.IO.File file)
         {
-            var provider = Phone.Current.Manifest.Providers.FirstOrDefault(x => x.Authority == authority)
+            var paths = Phone.Current.ProviderPaths(authority)
                 ?? throw new ArgumentException("Couldn't find meta-data for provider with authority " + authority);
-            var paths = XDocument.Load(Phone.Current.Resources.XmlFile(provider.PathsResource)).Root.Elements();
             foreach (var path in paths.Where(x => x.Name.LocalName == "external-path"))
             {
                 var root = Path.GetFullPath(Path.Combine(Phone.Current.ExternalStorage, (string)path.Attribute("path") ?? "."));

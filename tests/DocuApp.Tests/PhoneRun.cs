@@ -28,9 +28,7 @@ namespace DocuApp.Tests
 
         public static string Start(string storage, out string log, params string[] commands)
         {
-            var config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
-            var phone = Path.Combine(StandInServer.RepoRoot, "stubs", "Phone", "bin", config, "net10.0", "Phone.dll");
-            var start = new ProcessStartInfo("dotnet", new[] { phone, "--storage", storage })
+            var start = new ProcessStartInfo("dotnet", new[] { StandInServer.StubBuild("Phone"), "--storage", storage })
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,

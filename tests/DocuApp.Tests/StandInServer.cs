@@ -17,11 +17,19 @@ namespace DocuApp.Tests
         public StandInServer(string root = null)
         {
             Root = root ?? Directory.CreateTempSubdirectory("docuapp-site").FullName;
-            var config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
-            var server = Path.Combine(RepoRoot, "stubs", "Server", "bin", config, "net10.0", "Server.dll");
+            var server = StubBuild("Server");
             _process = Process.Start(new ProcessStartInfo("dotnet", new[] { server, Root, "0" }) { RedirectStandardOutput = true });
             var line = _process.StandardOutput.ReadLine() ?? throw new InvalidOperationException("server did not start");
             Address = line.StartsWith("listening ") ? line.Split(" ")[1] : throw new InvalidOperationException(line);
+        }
+
+        /// <summary>
+        /// The built program of a stand-in in stubs/, in the tests' own configuration.
+        /// </summary>
+        public static string StubBuild(string project)
+        {
+            var config = new DirectoryInfo(AppContext.BaseDirectory).Parent.Name;
+            return Path.Combine(RepoRoot, "stubs", project, "bin", config, "net10.0", project + ".dll");
         }
 
         public static string RepoRoot
