@@ -290,9 +290,8 @@ namespace DocuApp.ViewModel
                     {
                         IFileHelper fh = DependencyService.Get<IFileHelper>();
                         IAssets _asset = DependencyService.Get<IAssets>();
-                        // ImageUri is dereferenced before its null check below, so an item without
-                        // preview throws here and the catch returns null.
-                        string fileName = Path.GetFileName(ImageUri.LocalPath);
+                        // An item without preview has no file name, so no image is found for it.
+                        string fileName = Path.GetFileName(ImageUri?.LocalPath ?? "");
                         string path = fh.GetDownloadFilePath(fileName);
                         string localImage = fh.GetLocalImage(fileName);
 
