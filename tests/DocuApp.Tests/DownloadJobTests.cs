@@ -8,15 +8,24 @@ using static DocuApp.Tests.PhoneRun;
 namespace DocuApp.Tests
 {
     /// <summary>
-    /// The jobs with downloads, driven on the device against the server stand-in serving
-    /// stubs/Server/site, whose manual lies in the app's download folder.
+    /// The jobs with downloads, driven on the device that reaches the server stand-in under the
+    /// maker's addresses, serving stubs/Server/site.
     /// </summary>
     public class DownloadJobTests
     {
         private static readonly string Site = Path.Combine(StandInServer.RepoRoot, "stubs", "Server", "site");
+        private static readonly string Served = File.ReadAllText(Path.Combine(Site, "docuapp", "Manual.xml"));
 
-        private static string Manual(StandInServer server) =>
-            File.ReadAllText(Path.Combine(Site, "Manual.xml")).Replace("https://localhost:5443", server.Address);
+        /// <summary>
+        /// A server whose site holds this manual alone.
+        /// </summary>
+        private static StandInServer ServerWith(string manual)
+        {
+            var server = new StandInServer();
+            Directory.CreateDirectory(Path.Combine(server.Root, "docuapp"));
+            File.WriteAllText(Path.Combine(server.Root, "docuapp", "Manual.xml"), manual);
+            return server;
+        }
 
         private static DbFile Row(string storage, string id)
         {
@@ -28,21 +37,23 @@ namespace DocuApp.Tests
         public void PdfsDownloadWithTheirVersionAndOpenThroughTheFileProvider()
         {
             using var server = new StandInServer(Site);
-            var storage = NewStorage(Manual(server));
+            var storage = NewStorage();
 
-            var run = Start(storage, "wait P100", "tap NEW VERSION", "wait [OPEN]", "tap OPEN", "tap Spare parts", "tap Motors", "tap DOWNLOAD", "wait [OPEN]");
+            var run = Start(server, storage, out var log, "wait P100", "tap NEW VERSION", "wait [OPEN]", "tap OPEN", "tap Spare parts", "tap Motors", "tap DOWNLOAD", "wait [OPEN]");
 
-            // The bundled copy is version 1 (a new row), the manual names version 2.
+            // The start fetched the served manual: the bundled copy is version 1 (a new row), it names version 2.
             Assert.Contains("P100 operating manual\n  [progress 0%]       [NEW VERSION] 61912C", run);
             Assert.Contains("[pdf viewer] opens content://docuApp.provider/external_files/Download/Bratero/p100_en.pdf", After(run, "tap OPEN"));
             Assert.Contains("* M1 parts list\n  [DOWNLOAD] E16E11", After(run, "tap Motors"));
             Assert.Contains("* M1 parts list\n  [OPEN] 000000", After(run, "tap DOWNLOAD"));
             Assert.Equal("P100 operating manual, version 2", File.ReadAllText(Path.Combine(storage, "sdcard", "Download", "Bratero", "p100_en.pdf")).Split('(', ')')[1]);
             Assert.Equal(2, Row(storage, "en_p100").Version);
+            // M1 parts list has no preview image.
+            Assert.DoesNotContain("NullReferenceException", log);
 
             // The stored version is kept and the title refreshed on the next start.
-            File.WriteAllText(Path.Combine(storage, "home", ".config", "Downloads", "Manual.xml"), Manual(server).Replace("P100 operating manual", "P100 manual"));
-            var next = Start(storage, "wait P100 manual");
+            using var changed = ServerWith(Served.Replace("P100 operating manual", "P100 manual"));
+            var next = Start(changed, storage, "wait P100 manual");
             Assert.Contains("P100 manual\n                  [OPEN] 000000", next);
             Assert.Equal("P100 manual", Row(storage, "en_p100").Title);
         }
@@ -50,13 +61,14 @@ namespace DocuApp.Tests
         [Fact]
         public void AFailedOrOfflineDownloadKeepsTheOldFileAndItsNewVersionMark()
         {
-            using var server = new StandInServer(Site);
-            var storage = NewStorage(Manual(server).Replace(server.Address + "/pdf/p100_en.pdf", "https://localhost:1/pdf/p100_en.pdf"));
+            // The site holds no PDF, so P100's download fails.
+            using var server = ServerWith(Served);
+            var storage = NewStorage();
 
-            var run = Start(storage, "wait P100", "tap NEW VERSION", "wait [NEW VERSION]", "offline", "tap DOWNLOAD");
+            var run = Start(server, storage, "wait P100", "tap NEW VERSION", "wait [NEW VERSION]", "offline", "tap DOWNLOAD");
 
             var beforeOffline = run.Substring(0, run.IndexOf("[typed] offline"));
-            Assert.StartsWith("P100 operating manual\n                  [NEW VERSION] 61912C", beforeOffline.Substring(beforeOffline.LastIndexOf("P100 operating manual")));
+            Assert.StartsWith("P100 operating manual\n                      [NEW VERSION] 61912C", beforeOffline.Substring(beforeOffline.LastIndexOf("P100 operating manual")));
             Assert.Equal(1, Row(storage, "en_p100").Version);
             Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(storage, "sdcard", "Download", "Bratero", "p100_en.pdf")));
             Assert.Contains("[toast] No internet connection", After(run, "tap DOWNLOAD"));
@@ -67,9 +79,9 @@ namespace DocuApp.Tests
         public void VideosPlayOnlineOrDownloadedInThePlayer()
         {
             using var server = new StandInServer(Site);
-            var storage = NewStorage(Manual(server));
+            var storage = NewStorage();
 
-            var run = Start(storage, "wait Installing", "tap PLAY VIDEO ONLINE", "tap DOWNLOAD 2", "wait [PLAY VIDEO] 000000", "tap PLAY VIDEO", "tap X", "tap Videos");
+            var run = Start(server, storage, "wait Installing", "tap PLAY VIDEO ONLINE", "tap DOWNLOAD 2", "wait [PLAY VIDEO] 000000", "tap PLAY VIDEO", "tap X", "tap Videos");
 
             Assert.Contains("Installing the P100\n  [progress 0%]       [PLAY VIDEO ONLINE] 000000\n                      [DOWNLOAD] E16E11", run);
             Assert.Contains("[browser] https://www.manufacturer.example/videos/p100-install", After(run, "tap PLAY VIDEO ONLINE"));
@@ -86,14 +98,14 @@ namespace DocuApp.Tests
         public void PreviewImagesComeFromTheDownloadFolderElseTheBundleWhileTheServersDownloads()
         {
             using var server = new StandInServer(Site);
-            var storage = NewStorage(Manual(server));
+            var storage = NewStorage();
 
-            var first = Start(storage, "wait {img p100.png}");
+            var first = Start(server, storage, "wait {img p100.png}");
             Assert.Contains("* {img (image data)}  P100 operating manual\n  [progress 0%]", first);
             Assert.Contains("* {img p100.png}  P100 operating manual", After(first, "wait {img p100.png}"));
             Assert.True(File.Exists(Path.Combine(storage, "home", ".config", "Downloads", "p100.png")));
 
-            var offline = Start(NewStorage(Manual(server)), "offline", "tap Spare parts", "tap Seals");
+            var offline = Start(server, NewStorage(), "offline", "wait Pumps", "tap Spare parts", "tap Seals");
             Assert.Contains("* {img (image data)}  P100 seal kits\n                      [OPEN]", After(offline, "tap Seals"));
         }
 
@@ -101,9 +113,8 @@ namespace DocuApp.Tests
         public void QrCodesOpenTheFilesInfoPageOrTheBrowserAndCancelReturns()
         {
             using var server = new StandInServer(Site);
-            var storage = NewStorage(Manual(server));
 
-            var run = Start(storage, "wait Pumps", "tap Info", "tap Scan QR code", "tap Cancel", "scan " + server.Address + "/pdf/m1_en.pdf",
+            var run = Start(server, NewStorage(), "wait Pumps", "tap Info", "tap Scan QR code", "tap Cancel", "scan https://www.manufacturer.example/docuapp/pdf/m1_en.pdf",
                 "tap Scan QR code", "tap DOWNLOAD", "wait [OPEN]", "tap OPEN", "back", "scan https://www.manufacturer.example/service", "tap Scan QR code");
 
             Assert.Contains("==== Scanner ====\nScan QR code\n[Cancel]", After(run, "tap Scan QR code"));
@@ -132,15 +143,19 @@ namespace DocuApp.Tests
         [Fact]
         public void AnItemWithoutItsAddressIsRefused()
         {
-            var manual = File.ReadAllText(Path.Combine(Site, "Manual.xml"));
-            var run = Start(NewStorage(manual.Replace("https://localhost:5443/pdf/m1_de.pdf", "").Replace("https://localhost:5443/pdf/m1_en.pdf", "")),
-                out var log, "wait Pumps", "tap Spare parts", "tap Motors");
-            Assert.Contains("ArgumentException: Pdf Feld ist leer", log);
-            Assert.DoesNotContain("M1 parts list", After(run, "tap Motors"));
+            using (var server = ServerWith(Served.Replace("https://www.manufacturer.example/docuapp/pdf/m1_de.pdf", "").Replace("https://www.manufacturer.example/docuapp/pdf/m1_en.pdf", "")))
+            {
+                var run = Start(server, NewStorage(), out var log, "wait Pumps", "tap Spare parts", "tap Motors");
+                Assert.Contains("ArgumentException: Pdf Feld ist leer", log);
+                Assert.DoesNotContain("M1 parts list", After(run, "tap Motors"));
+            }
 
-            run = Start(NewStorage(manual.Replace("https://www.manufacturer.example/videos/cleaning", "")), out log, "wait Pumps", "tap Videos");
-            Assert.Contains("ArgumentException: Link Feld ist leer", log);
-            Assert.DoesNotContain("Cleaning", After(run, "tap Videos"));
+            using (var server = ServerWith(Served.Replace("https://www.manufacturer.example/videos/cleaning", "")))
+            {
+                var run = Start(server, NewStorage(), out var log, "wait Pumps", "tap Videos");
+                Assert.Contains("ArgumentException: Link Feld ist leer", log);
+                Assert.DoesNotContain("Cleaning", After(run, "tap Videos"));
+            }
         }
     }
 }

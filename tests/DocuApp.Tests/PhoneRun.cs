@@ -12,21 +12,14 @@ namespace DocuApp.Tests
     {
         public static string NewStorage() => Directory.CreateTempSubdirectory("docuapp-device").FullName;
 
+        public static string Start(string storage, params string[] commands) => Start(null, storage, out _, commands);
+
+        public static string Start(StandInServer server, string storage, params string[] commands) => Start(server, storage, out _, commands);
+
         /// <summary>
-        /// A storage folder whose download folder holds the manual, as an earlier download leaves it.
+        /// With a server, the phone reaches it under the maker's addresses through its proxy.
         /// </summary>
-        public static string NewStorage(string manual)
-        {
-            var storage = NewStorage();
-            var downloads = Path.Combine(storage, "home", ".config", "Downloads");
-            Directory.CreateDirectory(downloads);
-            File.WriteAllText(Path.Combine(downloads, "Manual.xml"), manual);
-            return storage;
-        }
-
-        public static string Start(string storage, params string[] commands) => Start(storage, out _, commands);
-
-        public static string Start(string storage, out string log, params string[] commands)
+        public static string Start(StandInServer server, string storage, out string log, params string[] commands)
         {
             var start = new ProcessStartInfo("dotnet", new[] { StandInServer.StubBuild("Phone"), "--storage", storage })
             {
@@ -34,6 +27,8 @@ namespace DocuApp.Tests
                 RedirectStandardOutput = true,
                 RedirectStandardError = true
             };
+            if (server != null)
+                start.Environment["https_proxy"] = server.Proxy;
             using var process = Process.Start(start);
             var errors = new System.Text.StringBuilder();
             process.ErrorDataReceived += (s, e) => { lock (errors) errors.AppendLine(e.Data); };

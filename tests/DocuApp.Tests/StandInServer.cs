@@ -5,7 +5,8 @@ using System.IO;
 namespace DocuApp.Tests
 {
     /// <summary>
-    /// Starts the download server stand-in from its build output on a free port, serving Root.
+    /// Starts the download server stand-in from its build output on a free port, serving Root, with
+    /// its proxy on another.
     /// </summary>
     public sealed class StandInServer : IDisposable
     {
@@ -13,14 +14,16 @@ namespace DocuApp.Tests
 
         public string Root { get; }
         public string Address { get; }
+        public string Proxy { get; }
 
         public StandInServer(string root = null)
         {
             Root = root ?? Directory.CreateTempSubdirectory("docuapp-site").FullName;
             var server = StubBuild("Server");
-            _process = Process.Start(new ProcessStartInfo("dotnet", new[] { server, Root, "0" }) { RedirectStandardOutput = true });
+            _process = Process.Start(new ProcessStartInfo("dotnet", new[] { server, Root, "0", "0" }) { RedirectStandardOutput = true });
             var line = _process.StandardOutput.ReadLine() ?? throw new InvalidOperationException("server did not start");
             Address = line.StartsWith("listening ") ? line.Split(" ")[1] : throw new InvalidOperationException(line);
+            Proxy = _process.StandardOutput.ReadLine().Split(" ")[1];
         }
 
         /// <summary>
