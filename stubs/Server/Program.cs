@@ -35,10 +35,11 @@ if (args.Length > 2)
     var proxy = new TcpListener(IPAddress.Loopback, int.Parse(args[2]));
     proxy.Start();
     Console.WriteLine("proxy http://localhost:" + ((IPEndPoint)proxy.LocalEndpoint).Port);
+    var httpsPort = new Uri(address).Port;
     _ = Task.Run(async () =>
     {
         while (true)
-            _ = Tunnel(await proxy.AcceptTcpClientAsync(), new Uri(address).Port);
+            _ = Tunnel(await proxy.AcceptTcpClientAsync(), httpsPort);
     });
 }
 await app.WaitForShutdownAsync();
