@@ -48,5 +48,26 @@ namespace DocuApp.Tests
             Assert.NotNull(error);
             Assert.Equal("old", File.ReadAllText(target));
         }
+
+        [Fact]
+        public async Task ACallbackThatThrowsIsCalledOnceAndHoldsUpNeitherItsCallerNorTheNextDownload()
+        {
+            using var server = new StandInServer();
+            File.WriteAllText(Path.Combine(server.Root, "manual.pdf"), "new");
+            var helper = new DownloadHelper();
+            var target = Path.Combine(server.Root, "copies", "manual.pdf");
+            var calls = new List<bool>();
+            Action<bool, string, Exception> throwing = (ok, path, ex) =>
+            {
+                calls.Add(ok);
+                throw new InvalidOperationException("callback");
+            };
+
+            await helper.DownloadFile(new Uri("https://localhost:1/manual.pdf"), target, throwing).WaitAsync(TimeSpan.FromSeconds(30));
+            await helper.DownloadFile(new Uri(server.Address + "/manual.pdf"), target, throwing).WaitAsync(TimeSpan.FromSeconds(30));
+
+            Assert.Equal(new[] { false, true }, calls);
+            Assert.Equal("new", File.ReadAllText(target));
+        }
     }
 }

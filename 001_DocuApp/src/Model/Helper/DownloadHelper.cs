@@ -36,6 +36,8 @@ namespace DocuApp.Model.Helper {
       lock (_accessDownloadQueueLock) {
         _downloadQueue.Enqueue(
             async () => {
+              // Set once onDownloaded is called, so a callback that throws is not called again.
+              var reported = false;
               try {
                 Directory.CreateDirectory(Path.GetDirectoryName(filePath));
                 // Downloads into a ".tmp" sibling so a failed or partial transfer never overwrites
@@ -66,6 +68,7 @@ namespace DocuApp.Model.Helper {
                   System.IO.File.Delete(tempFilePath);
                 }
 
+                reported = true;
                 onDownloaded(result, filePath, null);
 
                 if (result)
@@ -79,14 +82,20 @@ namespace DocuApp.Model.Helper {
                   { "Target path", filePath }
                 });
 
-                // Errors do not escape the job: the caller learns of them only through
-                // onDownloaded with false and the exception.
-                onDownloaded(false, filePath, exc);
+                // Errors do not escape the job: a caller not told yet learns of them only through
+                // onDownloaded with false and the exception; an error of that callback is tracked.
+                if (!reported) {
+                  try {
+                    onDownloaded(false, filePath, exc);
+                  }
+                  catch (Exception callbackError) {
+                    Crashes.TrackError(callbackError);
+                  }
+                }
 
                 Console.WriteLine("Download fehlerhaft: " + uri?.ToString() + "\n" + exc?.ToString());
               }
-              // Runs after both success and failure so the awaiting caller is always released,
-              // unless onDownloaded itself throws inside the catch.
+              // Runs after both success and failure so the awaiting caller is always released.
               tcs.SetResult(null);
             });
 
