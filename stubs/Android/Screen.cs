@@ -30,6 +30,7 @@ namespace DeviceStandIn
         private readonly Dictionary<Element, (ListView List, object Item)> _rows = new Dictionary<Element, (ListView, object)>();
         private string _nextScan;
         private string _printed;
+        private Page _appeared;
 
         private void Drive(TextReader input)
         {
@@ -185,6 +186,13 @@ namespace DeviceStandIn
             else
             {
                 var page = ScreenKey() as Page;
+                if (page != _appeared)
+                {
+                    // As the platform does, the page that leaves the screen disappears and the one on it appears.
+                    _appeared?.SendDisappearing();
+                    _appeared = page;
+                    page?.SendAppearing();
+                }
                 if (page == null) return "==== (no app on the screen) ====";
                 title = page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : ": " + page.Title);
                 lines = RenderElement(page);

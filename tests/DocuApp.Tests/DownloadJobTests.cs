@@ -81,10 +81,12 @@ namespace DocuApp.Tests
             using var server = new StandInServer(Site);
             var storage = NewStorage();
 
-            var run = Start(server, storage, "wait Installing", "tap PLAY VIDEO ONLINE", "tap DOWNLOAD 2", "wait [PLAY VIDEO] 000000", "tap PLAY VIDEO", "tap X", "tap Videos");
+            var run = Start(server, storage, "wait Installing", "tap PLAY VIDEO ONLINE", "tap DOWNLOAD 2", "wait [PLAY VIDEO] 000000",
+                "tap Spare parts", "tap Seals", "back", "tap Pumps", "tap PLAY VIDEO", "tap X", "tap Videos");
 
             Assert.Contains("Installing the P100\n  [progress 0%]       [PLAY VIDEO ONLINE] 000000\n                      [DOWNLOAD] E16E11", run);
             Assert.Contains("[browser] https://www.manufacturer.example/videos/p100-install", After(run, "tap PLAY VIDEO ONLINE"));
+            // The main page plays it in its own player after a sub page was opened and left.
             var playing = After(run, "tap PLAY VIDEO");
             Assert.Contains("[video] playing " + Path.Combine(storage, "sdcard", "Download", "Bratero", "p100-install.mp4"), playing);
             Assert.Contains("{video p100-install.mp4 Playing}\n[X]", playing);

@@ -145,9 +145,9 @@ namespace DocuApp.View.Pages
             QRScannerCommand = new Command(ExecuteQRScanner);
             SearchCommand = new Command(ExecuteSearch);
             MediaCloseCommand = new Command(ExecuteMediaClose);
-            // A static slot, so the most recently constructed page owns video playback; older
-            // pages on the stack route videos to the newest page's player.
-            ShowVideo = (file) =>
+            // A static slot, taken by each page as it appears, so the page on the screen owns video
+            // playback, also after Back.
+            _page.Appearing += (sender, e) => ShowVideo = (file) =>
             {
                 _page.mediaHolder.IsVisible = true;
                 _page.playerElement.IsVisible = true;
