@@ -20,7 +20,7 @@ namespace DocuApp.View.Pages
 
         public void DownloadIt(object sender, EventArgs e)
         {
-            VM?.DownloadOpenPDF(false);
+            VM?.DownloadOpenPDF(true);
         }
 
         /// <summary>

@@ -36,11 +36,16 @@ namespace DocuApp.View.Pages
             }
         }
 
+        private MenuPageVm _subscribedVm;
+
         void ContentPage_BindingContextChanged(object sender, EventArgs e)
         {
-            // Removing first keeps a single subscription across repeated context changes.
-            Vm.HeaderSelected -= Vm_HeaderSelected;
-            Vm.HeaderSelected += Vm_HeaderSelected;
+            // The subscription moves from the previous view model to the new one, if any.
+            if (_subscribedVm != null)
+                _subscribedVm.HeaderSelected -= Vm_HeaderSelected;
+            _subscribedVm = Vm;
+            if (Vm != null)
+                Vm.HeaderSelected += Vm_HeaderSelected;
         }
 
         void Vm_HeaderSelected(object sender, EventArgs e)
@@ -57,7 +62,7 @@ namespace DocuApp.View.Pages
                     TabGrid.Children.Add(GrayPillar, i, 2);
                     if (i == 0)
                         TabScroll.ScrollToAsync(hm, ScrollToPosition.Start, false);
-                    else if (i == TabGrid.Children.Count - 1)
+                    else if (i == TabGrid.Children.Count - 2)
                         TabScroll.ScrollToAsync(hm, ScrollToPosition.End, false);
                     else
                         TabScroll.ScrollToAsync(hm, ScrollToPosition.Center, false);

@@ -277,25 +277,26 @@ namespace DocuApp.View.Pages
                     // after a newer one, because every stage checks its own token first.
                     _searchTokenSource?.Cancel();
                     _searchTokenSource = new CancellationTokenSource();
+                    var token = _searchTokenSource.Token;
 
                     Task.Run(() =>
                     {
-                        // Reads the token field when the task runs, not when it is queued, so it
-                        // may already hold a newer search's token.
-                        var vm = new Search(this, _searchTokenSource.Token);
+                        // Takes the token of its own search, which a newer search cancels.
+                        var vm = new Search(this, token);
                         vm.SearchFiles(search);
-                    }, _searchTokenSource.Token);
+                    }, token);
                 }
                 else
                 {
                     //Cancel search
+                    _searchTokenSource?.Cancel();
                     OnHeaderClicked(CurrentMenuItem);
                 }
             }
         }
         /// <summary>
-        /// Runs on a worker thread; it checks the token at each stage and publishes the result only
-        /// if still current, so stale results are dropped.
+        /// Runs on a worker thread; it checks the token at each stage and publishes the result on the
+        /// main thread only if still current, so stale results are dropped.
         /// </summary>
         private class Search
         {
@@ -377,15 +378,18 @@ namespace DocuApp.View.Pages
                     files = new ObservableCollection<ManualItemViewModel>();
                 }
 
-                if (Token.IsCancellationRequested)
+                // Checked and published on the main thread, where newer searches and header clicks
+                // run; the whole collection is replaced and the view rebinds on the notification.
+                Device.BeginInvokeOnMainThread(() =>
                 {
-                    return;
-                }
-                // Replaces the whole collection rather than editing it from this worker thread;
-                // the view rebinds on the notification below.
-                _parent.Files = files;
+                    if (Token.IsCancellationRequested)
+                    {
+                        return;
+                    }
+                    _parent.Files = files;
 
-                _parent.Notify(nameof(Files));
+                    _parent.Notify(nameof(Files));
+                });
             }
         }
 
