@@ -78,13 +78,13 @@ namespace DocuApp.Droid
 
             string tres = null;
             // Cancel sets tres to an empty string only when no result has arrived yet, so a code
-            // read just before cancelling is kept. The handler is added again on every call and
-            // never removed.
-            ZxingActivity.CanceledHandler += () =>
+            // read just before cancelling is kept. The handler is removed once the wait ends.
+            Action canceled = () =>
             {
                 if (tres == null)
                     tres = "";
             };
+            ZxingActivity.CanceledHandler += canceled;
 
             // ScanContinuously keeps calling back after the first hit, so a later read can
             // overwrite tres before the wait loop sees it. The scanner is stopped explicitly once
@@ -103,6 +103,7 @@ namespace DocuApp.Droid
                 { System.Threading.Thread.Sleep(50); }
             });
             await task;
+            ZxingActivity.CanceledHandler -= canceled;
             bcs.Cancel();
 
             return tres ?? "";
@@ -164,8 +165,8 @@ namespace DocuApp.Droid
             Xamarin.Essentials.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
             global::ZXing.Net.Mobile.Android.PermissionsHandler.OnRequestPermissionsResult(requestCode, permissions, grantResults);
 
-            // The PDF copy runs after every permission answer, granted or not. When all
-            // permissions were already granted, no request is made and this never runs.
+            // The PDF copy runs after every permission answer, granted or not. When no request
+            // is made, CheckPermissions copies them itself.
             CopyAssets();
 
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
@@ -186,8 +187,11 @@ namespace DocuApp.Droid
                 if (permissions.Count > 0)
                 {
                     RequestPermissions(permissions.ToArray(), 1);
+                    return;
                 }
             }
+            // No permission answer follows, so the PDFs are copied here.
+            CopyAssets();
         }
 
         void CheckOrAddPermission(List<string> permissions, params string[] required)

@@ -139,7 +139,11 @@ namespace DocuApp.Tests
             Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(bratero, "p100_en.pdf")));
             Assert.Equal("mine", File.ReadAllText(Path.Combine(bratero, "seals_en.pdf")));
             Assert.Contains("[permission] granted", run);
+
+            // The next start asks for no permission and still copies a bundled PDF that is gone.
+            File.Delete(Path.Combine(bratero, "p100_en.pdf"));
             Assert.DoesNotContain("[permission]", Start(storage, "wait Pumps"));
+            Assert.StartsWith("%PDF", File.ReadAllText(Path.Combine(bratero, "p100_en.pdf")));
         }
 
         [Fact]

@@ -15,9 +15,12 @@ namespace DocuApp.Droid.CustomRenderer
             base.OnElementChanged(e);
 
 
-            // Returns when the renderer is reused for another element, so the handler is attached
-            // only on the first element assignment.
-            if (e.OldElement != null || Element == null)
+            // A reused renderer moves the handler from the old element to the new one.
+            if (e.OldElement != null)
+            {
+                e.OldElement.PropertyChanged -= OnElementPropetyChanged;
+            }
+            if (Element == null)
             {
                 return;
             }

@@ -94,8 +94,11 @@ namespace DocuApp.Droid.Services
                 {
                     return null;
                 }
-                var stream = Android.App.Application.Context.Assets.Open(filename);
-                byte[] imageBytes = ReadFully(stream);
+                byte[] imageBytes;
+                using (var stream = Android.App.Application.Context.Assets.Open(filename))
+                {
+                    imageBytes = ReadFully(stream);
+                }
                 // The bytes are read once, and the factory builds a new MemoryStream on each call,
                 // so the image can be loaded again after an earlier stream was consumed.
                 return ImageSource.FromStream(() => new MemoryStream(imageBytes));
