@@ -141,7 +141,7 @@ namespace DocuApp.View.Pages
             IsSubPage = isSubPage;
 
             BackCommand = new Command(ExecuteBack);
-            ErsatzteileCommand = new Command(ExecuteErsatzteile);
+            TutorialCommand = new Command(ExecuteTutorial);
             QRScannerCommand = new Command(ExecuteQRScanner);
             SearchCommand = new Command(ExecuteSearch);
             MediaCloseCommand = new Command(ExecuteMediaClose);
@@ -188,9 +188,9 @@ namespace DocuApp.View.Pages
             _page.Navigation.PopAsync();
         }
 
-        public Command ErsatzteileCommand { get; }
+        public Command TutorialCommand { get; }
 
-        private void ExecuteErsatzteile()
+        private void ExecuteTutorial()
         {
             EventTrackerHelper.TrackOpenPageEvent("Tutorial", null);
             _page.Navigation.PushAsync(new TutorialPage());
