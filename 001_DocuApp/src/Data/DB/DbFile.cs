@@ -21,13 +21,13 @@ namespace DocuApp.Data.DB {
 
     public DbFile(XmlActionItem item, string lang) {
       Id = MakeDBId(item, lang);
-      Title = (string)item.Title;
+      Title = item.Title;
       Version = item.Version;
     }
 
     public DbFile(XmlActionItem item) {
       Id = MakeDBId(item);
-      Title = (string)item.Title;
+      Title = item.Title;
       Version = item.Version;
     }
 
@@ -50,7 +50,7 @@ namespace DocuApp.Data.DB {
       /* Only query the File that exists */
       var currentFile = context.Files.FirstOrDefault(x => x.Id == newFile.Id);
       if (currentFile != null) {
-        string currentTitle = (string)item.Title;
+        string currentTitle = item.Title;
         if (currentFile.Title != currentTitle) {
           currentFile.Title = currentTitle;
           context.Files.Update(currentFile);

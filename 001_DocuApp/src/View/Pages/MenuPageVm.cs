@@ -282,8 +282,7 @@ namespace DocuApp.View.Pages
                     Task.Run(() =>
                     {
                         // Takes the token of its own search, which a newer search cancels.
-                        var vm = new Search(this, token);
-                        vm.SearchFiles(search);
+                        new Search(this, token).SearchFiles(search);
                     }, token);
                 }
                 else
