@@ -40,8 +40,7 @@ namespace DocuApp.Droid
             header.Text = Translator.Translate("QR");
             TextView info_text = overlay.FindViewById<TextView>(Resource.Id.bar_text);
             info_text.Text = "";
-            Button button_calcel = overlay.FindViewById<Button>(Resource.Id.cancel_button);
-            button_calcel.Text = Translator.Translate("Cancel");
+            button.Text = Translator.Translate("Cancel");
 
             button_torch.Touch += (sender, e) =>
             {
@@ -97,12 +96,11 @@ namespace DocuApp.Droid
 
             // Scan blocks on a worker thread until tres changes from null, polling every 50 ms.
             // Only a scan result or the cancel handler ends the wait.
-            var task = Task.Run(() =>
+            await Task.Run(() =>
             {
                 while (tres == null)
                 { System.Threading.Thread.Sleep(50); }
             });
-            await task;
             ZxingActivity.CanceledHandler -= canceled;
             bcs.Cancel();
 
@@ -208,9 +206,7 @@ namespace DocuApp.Droid
 
         void CopyAssets()
         {
-            var helper = new FileHelper();
-
-            CopyPDFsToDownloadsFolder(helper);
+            CopyPDFsToDownloadsFolder(new FileHelper());
         }
 
         private void CopyPDFsToDownloadsFolder(FileHelper helper)
@@ -227,7 +223,7 @@ namespace DocuApp.Droid
                 // never overwritten and bundled updates are not applied.
                 foreach (var file in Assets.List("Content/PDFs"))
                 {
-                    var downloadPath = new FileHelper().GetPublicDownloadPath(file);
+                    var downloadPath = helper.GetPublicDownloadPath(file);
 
                     if (!System.IO.File.Exists(downloadPath))
                     {

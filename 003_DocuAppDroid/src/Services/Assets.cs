@@ -57,8 +57,7 @@ namespace DocuApp.Droid.Services
                 Handler mMainThread = new Handler(Looper.MainLooper);
                 Java.Lang.Runnable runnable = new Java.Lang.Runnable(() =>
                 {
-                    var durationShort = Android.Widget.ToastLength.Short;
-                    Android.Widget.Toast.MakeText(Xamarin.Forms.Forms.Context, msg, durationShort).Show();
+                    Android.Widget.Toast.MakeText(Xamarin.Forms.Forms.Context, msg, Android.Widget.ToastLength.Short).Show();
                 });
                 mMainThread.Post(runnable);
             }

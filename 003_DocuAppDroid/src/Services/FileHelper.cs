@@ -61,8 +61,7 @@ namespace DocuApp.Droid.Services
         }
         public string GetPublicDownloadPath(string filename)
         {
-            var savePath = System.IO.Path.Combine(StaticValues.PublicDownloadsDirectoryPath, "Bratero", filename);
-            return savePath;
+            return System.IO.Path.Combine(StaticValues.PublicDownloadsDirectoryPath, "Bratero", filename);
         }
 
 
@@ -151,7 +150,7 @@ namespace DocuApp.Droid.Services
 
             // MainActivity.Current must be set before this call. File.Create overwrites an
             // existing destination.
-            using (Stream assetStream = ((Android.Content.Context)MainActivity.Current).Assets.Open(filename))
+            using (Stream assetStream = MainActivity.Current.Assets.Open(filename))
             using (FileStream fileStream = File.Create(destination))
             {
                 assetStream.CopyTo(fileStream);
